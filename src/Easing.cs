@@ -1,46 +1,6 @@
 using UnityEngine;
 
 /// <summary>
-/// Animations types
-/// </summary>
-public enum EasingType
-{
-	IN_QUADRATIC = 0,
-	OUT_QUADRATIC = 1,
-	IN_OUT_QUADRATIC = 2,
-
-	IN_CUBIC = 3,
-	OUT_CUBIC = 4,
-	IN_OUT_CUBIC = 5,
-
-	IN_SINE = 6,
-	OUT_SINE = 7,
-	IN_OUT_SINE = 8,
-	
-	IN_EXPONENTIAL = 9,
-	OUT_EXPONENTIAL = 10,
-	IN_OUT_EXPONENTIAL = 11,
-	
-	IN_CIRCULAR = 12,
-	OUT_CIRCULAR = 13,
-	IN_OUT_CIRCULAR = 14,
-	
-	IN_ELASTIC = 15,
-	OUT_ELASTIC = 16,
-	IN_OUT_ELASTIC = 17,
-	
-	IN_BACK = 18,
-	OUT_BACK = 19,
-	IN_OUT_BACK = 20,
-
-	IN_BOUNCE = 21,
-	OUT_BOUNCE = 22,
-	IN_OUT_BOUNCE = 23,
-
-	LINEAR = 24
-}
-
-/// <summary>
 /// Applies different kinds of animations.
 /// </summary>
 public class Easing
@@ -133,16 +93,14 @@ public class Easing
 			float s = totalTime * 0.3f * param;
 			float c = distance;
 			float a = s / 4;
-			// Time is not normalised here and one is subtracted directly, so this curve behaves as
-			// intended only when totalTime is 1.
-			return -(c * Mathf.Pow(2, 10 * (currentTime -= 1)) * Mathf.Sin((currentTime * totalTime - a) * (2 * Mathf.PI) / s)) + start;
+			return -(c * Mathf.Pow(2, 10 * (currentTime = currentTime / totalTime - 1)) * Mathf.Sin((currentTime * totalTime - a) * (2 * Mathf.PI) / s)) + start;
 		}
 		case EasingType.OUT_ELASTIC:
 		{
 			float s = totalTime * 0.3f * param;
 			float c = distance;
 			float a = s / 4;
-			return c * Mathf.Pow(2, -10 * currentTime) * Mathf.Sin((currentTime * totalTime - a) * (2 * Mathf.PI) / s) + distance + start;
+			return c * Mathf.Pow(2, -10 * (currentTime /= totalTime)) * Mathf.Sin((currentTime * totalTime - a) * (2 * Mathf.PI) / s) + distance + start;
 		}
 		case EasingType.IN_OUT_ELASTIC:
 		{
@@ -150,7 +108,7 @@ public class Easing
 			float s = totalTime * 0.3f * 1.5f * param;
 			float c = distance;
 			float a = s / 4;
-			if (currentTime < 1) return -0.5f * (c * Mathf.Pow(2, 10 * (currentTime -= 1)) * Mathf.Sin((currentTime * totalTime - a) * (2 * Mathf.PI) / s)) + start;
+			if ((currentTime /= totalTime / 2) < 1) return -0.5f * (c * Mathf.Pow(2, 10 * (currentTime -= 1)) * Mathf.Sin((currentTime * totalTime - a) * (2 * Mathf.PI) / s)) + start;
 			return c * Mathf.Pow(2, -10 * (currentTime -= 1)) * Mathf.Sin((currentTime * totalTime - a) * (2 * Mathf.PI) / s) * 0.5f + distance + start;
 		}
 		/**

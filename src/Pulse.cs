@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Pulse types
+/// BLIP_EARLY and BLIP_LATE are named by where in the cycle the peak falls.
 /// </summary>
 public enum PulseType
 {
@@ -14,7 +14,7 @@ public enum PulseType
 }
 
 /// <summary>
-/// Pulse modes
+/// How the pulse behaves once its time goes past one cycle.
 /// </summary>
 public enum PulseMode
 {
