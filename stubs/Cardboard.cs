@@ -6,10 +6,8 @@ public class Cardboard : MonoBehaviour
 {
 	private static Cardboard s_sdk;
 	private static int s_triggerFrame = -1;
-	private Quaternion m_center = Quaternion.identity;
-
-	/// <summary>The rotation of the device, as the host turns it.</summary>
-	public static Quaternion deviceRotation = Quaternion.identity;
+	/// <summary>The head rotation, as the host turns the device.</summary>
+	public static Quaternion headRotation = Quaternion.identity;
 
 	public static Cardboard SDK
 	{
@@ -25,11 +23,8 @@ public class Cardboard : MonoBehaviour
 
 	public bool CardboardTriggered { get { return s_triggerFrame == Time.frameCount; } }
 
-	/// <summary>The head rotation relative to the recentred forward.</summary>
-	public Quaternion HeadRotation { get { return Quaternion.Inverse(m_center) * deviceRotation; } }
-
-	/// <summary>The direction the device faces now becomes forward.</summary>
-	public void Recenter() { m_center = Quaternion.Euler(0, deviceRotation.eulerAngles.y, 0); }
+	/// <summary>The head faces forward again.</summary>
+	public void Recenter() { headRotation = Quaternion.identity; }
 }
 
 public class CardboardHead : MonoBehaviour
@@ -38,6 +33,6 @@ public class CardboardHead : MonoBehaviour
 
 	private void Update()
 	{
-		if (Cardboard.SDK != null) transform.localRotation = Cardboard.SDK.HeadRotation;
+		transform.localRotation = Cardboard.headRotation;
 	}
 }
