@@ -250,7 +250,7 @@ public class Level : ManagerBase
 				block.Hit();
 				if(!(block as PushableBlock).isPushed)
 				{
-					Vector2 collisionSide	= Utils.FindCollisionSide( ball.gameObject.GetComponent<Collider2D>(), collision);
+					Vector2 collisionSide	= Utils.FindCollisionSide( ball.gameObject.GetComponent<Collider2D>(), collision, true);
 					Vector2 index			= m_board.GetTileIndex(block.transform.localPosition);
 					// The target moves away from the ball; y is negated because tile rows run
 					// opposite to world y.

@@ -26,6 +26,7 @@ public abstract class HostTest : WorldTest
 	protected void Start(string scene = "Main")
 	{
 		Player.dataPath = m_dataDir;
+		Profile.Instance.Reset();
 		Profile.Instance.Init();
 		m_host.Start(scene, m_dataDir);
 	}
@@ -44,10 +45,12 @@ public abstract class HostTest : WorldTest
 
 	protected string currentScreen { get { return MenuManager.Instance.currentScreenName; } }
 
-	/// <summary>Opens a world's levels and starts a level by gaze, then waits until play begins.</summary>
+	/// <summary>From the main menu, opens a world's levels and starts a level by gaze and trigger,
+	/// then waits until play begins.</summary>
 	protected void PlayLevel(string world, string level)
 	{
-		Run("gaze _world-" + world, "wait 2.5", "gaze _level-" + level, "wait 2.5", "trigger", "wait 0.6");
-		while (Time.timeScale == 0 && !m_host.quit) Player.Step();
+		Run("wait 0.6", "gaze _world-" + world, "trigger", "wait 0.6", "gaze _level-" + level, "trigger", "wait 0.6");
+		for (int frame = 0; frame < 1200 && Time.timeScale == 0; frame++) Player.Step();
+		Run("wait 0.3");
 	}
 }

@@ -33,13 +33,12 @@ namespace UnityEngine
 		public static void RegisterScene(string name, Action build) { s_scenes[name] = build; }
 		public static void RegisterPrefab(string path, Func<GameObject> build) { s_prefabBuilders[path] = build; }
 
-		/// <summary>Clears the world: every object, pending work, time and input.</summary>
+		/// <summary>Clears the world: every object is destroyed, and pending work, time and input go.</summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in s_objects)
+			foreach (GameObject go in s_objects.ToArray())
 			{
-				foreach (Component c in go.m_components) c.m_destroyed = true;
-				go.m_destroyed = true;
+				if (go.transform.m_parent == null && !go.m_destroyed) DestroyNow(go);
 			}
 			s_objects.Clear();
 			s_prefabs.Clear();
