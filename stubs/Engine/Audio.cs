@@ -73,6 +73,7 @@ namespace UnityEngine
 		public float length;
 	}
 
+	[Serializable]
 	public class AnimationState
 	{
 		public string name;

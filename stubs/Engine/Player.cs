@@ -18,6 +18,7 @@ namespace UnityEngine
 		private static readonly HashSet<KeyCode> s_pendingKeys = new HashSet<KeyCode>();
 		internal static readonly HashSet<KeyCode> s_keysDown = new HashSet<KeyCode>();
 		private static float s_fixedTimer;
+		private static readonly MethodInfo s_memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
 
 		internal static int buildingAsset;
 		internal static int loading;
@@ -454,6 +455,26 @@ namespace UnityEngine
 				Array result = (Array)array.Clone();
 				for (int i = 0; i < result.Length; i++) result.SetValue(Remap(result.GetValue(i), map), i);
 				return result;
+			}
+			Type type = value != null ? value.GetType() : null;
+			if (value is System.Collections.IList list && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+			{
+				System.Collections.IList result = (System.Collections.IList)Activator.CreateInstance(type);
+				foreach (object item in list) result.Add(Remap(item, map));
+				return result;
+			}
+			// Serializable classes of the scripts are copied by value, as the engine copies them.
+			if (type != null && type.IsClass && type.IsSerializable && !type.IsGenericType && !(value is string) && !(value is Delegate) && (type.Namespace == null || !type.Namespace.StartsWith("System")))
+			{
+				object copy = s_memberwiseClone.Invoke(value, null);
+				for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+				{
+					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					{
+						if (!f.IsInitOnly) f.SetValue(copy, Remap(f.GetValue(value), map));
+					}
+				}
+				return copy;
 			}
 			return value;
 		}
