@@ -35,6 +35,38 @@ public abstract class WorldTest : IDisposable
 		return file;
 	}
 
+	/// <summary>Sets a serialized field, as a scene would, before the engine awakes the component.</summary>
+	protected static void Set(object target, string field, object value)
+	{
+		for (Type t = target.GetType(); t != null; t = t.BaseType)
+		{
+			System.Reflection.FieldInfo f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+			if (f != null) { f.SetValue(target, value); return; }
+		}
+		throw new ArgumentException(field);
+	}
+
+	/// <summary>An inactive object, so that fields can be set before Awake.</summary>
+	protected static GameObject Inactive(string name)
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		return go;
+	}
+
+	protected static Mesh Quad(GameObject go)
+	{
+		Mesh mesh = new Mesh { vertices = new[] { new Vector3(-1, -1, 0), new Vector3(1, -1, 0), new Vector3(-1, 1, 0), new Vector3(1, 1, 0) } };
+		go.AddComponent<MeshFilter>().sharedMesh = mesh;
+		go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
+		return mesh;
+	}
+
+	protected static void Near(Vector3 expected, Vector3 actual)
+	{
+		Assert.True((expected - actual).magnitude < 1e-3f, "expected " + expected + ", got " + actual);
+	}
+
 	protected static void Frames(float seconds)
 	{
 		for (float t = 0; t < seconds - 1e-4f; t += 1f / 60f) Player.Step();
