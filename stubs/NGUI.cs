@@ -5,7 +5,6 @@ using UnityEngine;
 public class UIWidget : MonoBehaviour
 {
 	public float alpha = 1f;
-	public Color color = Color.white;
 }
 
 public class UILabel : UIWidget

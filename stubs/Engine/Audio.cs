@@ -10,7 +10,7 @@ namespace UnityEngine
 	{
 		public float length { get; private set; }
 
-		public static AudioClip Create(string name, float length) { return new AudioClip { name = name, length = length }; }
+		internal static AudioClip Create(string name, float length) { return new AudioClip { name = name, length = length }; }
 
 		/// <summary>The length of a PCM WAV file: its data size over its byte rate.</summary>
 		internal static AudioClip FromWav(string name, byte[] wav)

@@ -40,7 +40,6 @@ namespace UnityEngine
 		}
 
 		public static void Destroy(Object obj) { Player.Destroy(obj, false); }
-		public static void Destroy(Object obj, float delay) { Player.Destroy(obj, false); }
 		public static void DestroyImmediate(Object obj) { Player.Destroy(obj, true); }
 
 		public static void DontDestroyOnLoad(Object obj)
@@ -209,8 +208,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isActiveAndEnabled { get { return m_enabled && m_gameObject.activeInHierarchy; } }
-
 		internal virtual void OnAdded() { }
 	}
 
@@ -262,8 +259,6 @@ namespace UnityEngine
 		private static float Div(float a, float b) { return b == 0 ? 0 : a / b; }
 
 		public Transform root { get { return m_parent == null ? this : m_parent.root; } }
-		public int childCount { get { return m_children.Count; } }
-		public Transform GetChild(int index) { return m_children[index]; }
 
 		public Vector3 lossyScale
 		{

@@ -18,7 +18,6 @@ namespace UnityEngine
 	public abstract class Collider : Component
 	{
 		public bool enabled = true;
-		public bool isTrigger;
 
 		public abstract Bounds bounds { get; }
 
@@ -84,7 +83,6 @@ namespace UnityEngine
 
 	public class Rigidbody : Component
 	{
-		public Vector3 velocity;
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 	}
 
@@ -158,7 +156,7 @@ namespace UnityEngine
 
 	public class BoxCollider2D : Collider2D
 	{
-		public Vector2 size = Vector2.one;
+		public Vector2 size = new Vector2(1, 1);
 
 		public override Bounds bounds
 		{

@@ -12,7 +12,6 @@ namespace UnityEngine
 		public float fieldOfView = 60f;
 		public bool orthographic;
 		public float orthographicSize = 5f;
-		public float nearClipPlane = 0.3f;
 		public float farClipPlane = 1000f;
 		public float depth;
 		public int cullingMask = -1;
@@ -78,7 +77,6 @@ namespace UnityEngine
 		}
 
 		public void SetPixels32(Color32[] colors) { Array.Copy(colors, m_pixels, Math.Min(colors.Length, m_pixels.Length)); }
-		public Color32[] GetPixels32() { return (Color32[])m_pixels.Clone(); }
 		public void Apply() { }
 
 		/// <summary>Reads from RenderTexture.active, which holds nothing drawn: the pixels turn clear.</summary>
@@ -253,7 +251,6 @@ namespace UnityEngine
 	public class Light : Behaviour
 	{
 		public float intensity = 1f;
-		public Color color = Color.white;
 	}
 
 	public static class GL
