@@ -96,7 +96,7 @@ public class UICamera : MonoBehaviour
 public class UITweener : MonoBehaviour
 {
 	public float duration = 1f;
-	public float tweenFactor { get; private set; }
+	private float tweenFactor;
 
 	public void PlayForward()
 	{

@@ -51,14 +51,14 @@ public class ComponentTests : WorldTest
 		Set(uv, "m_animationSpeed", new Vector2(0.5f, 0));
 		Set(uv, "m_materials", new[] { material });
 		Frames(0.25f);
-		Assert.Equal(90f, spinner.transform.localEulerAngles.z, 1);
+		Assert.Equal(90f, spinner.transform.localRotation.eulerAngles.z, 1);
 		Assert.Equal(7.5f, sky.transform.eulerAngles.y, 1);
 		Assert.Equal(0.125f, material.mainTextureOffset.x, 3);
 
 		Time.timeScale = 0f;
 		Frames(0.25f);
-		Assert.Equal(90f, spinner.transform.localEulerAngles.z, 1);
-		Assert.Equal(180f, unscaled.transform.localEulerAngles.z, 1);
+		Assert.Equal(90f, spinner.transform.localRotation.eulerAngles.z, 1);
+		Assert.Equal(180f, unscaled.transform.localRotation.eulerAngles.z, 1);
 		Assert.Equal(15f, sky.transform.eulerAngles.y, 1);
 		Assert.Equal(0.125f, material.mainTextureOffset.x, 3);
 		spinner.gameObject.SetActive(false);
@@ -116,7 +116,7 @@ public class ComponentTests : WorldTest
 		Frames(0.35f);
 		Assert.True(sprite.enabled);
 		Assert.InRange(sprite.alpha, 0.3f, 0.7f);
-		Assert.InRange(go.transform.localEulerAngles.z, 30f, 60f);
+		Assert.InRange(go.transform.localRotation.eulerAngles.z, 30f, 60f);
 		Frames(0.4f);
 		Assert.InRange(sprite.alpha, 0.5f, 1f);
 		Frames(0.5f);
@@ -234,9 +234,9 @@ public class ComponentTests : WorldTest
 		host.Start("Main", m_dataDir);
 		Transform crossHair = Camera.main.transform.Find("CrossHair(Clone)");
 		Near(new Vector3(0, 0, 2), crossHair.localPosition);
-		float angle = crossHair.localEulerAngles.z;
+		float angle = crossHair.localRotation.eulerAngles.z;
 		host.Run("wait 0.5");
-		Assert.Equal(45f, crossHair.localEulerAngles.z - angle, 1);
+		Assert.Equal(45f, crossHair.localRotation.eulerAngles.z - angle, 1);
 
 		GameObject menu = new GameObject("Menu");
 		menu.AddComponent<MenuAutoOrientation>();

@@ -41,7 +41,7 @@ public class UtilsTests : WorldTest
 		Assert.True(Utils.IsPointInCollider(new Vector3(0.5f, 0, 0), box));
 		Assert.False(Utils.IsPointInCollider(new Vector3(3, 0, 0), box));
 
-		Assert.True(Utils.GetRayPlaneIntersection(new Ray(new Vector3(1, 5, 0), Vector3.down), new Plane(Vector3.up, Vector3.zero), out Vector3 point));
+		Assert.True(Utils.GetRayPlaneIntersection(new Ray(new Vector3(1, 5, 0), new Vector3(0, -1, 0)), new Plane(Vector3.up, Vector3.zero), out Vector3 point));
 		Near(new Vector3(1, 0, 0), point);
 		Assert.False(Utils.GetRayPlaneIntersection(new Ray(new Vector3(1, 5, 0), Vector3.right), new Plane(Vector3.up, Vector3.zero), out point));
 		Assert.Equal(Vector3.zero, point);

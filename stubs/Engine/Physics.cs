@@ -12,7 +12,6 @@ namespace UnityEngine
 		public Vector3 normal;
 		public float distance;
 		public Collider collider;
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 	}
 
 	public abstract class Collider : Component
@@ -120,7 +119,6 @@ namespace UnityEngine
 		public float distance;
 		public float fraction;
 		public Collider2D collider;
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 	}
 
 	public struct ContactPoint2D
@@ -136,8 +134,6 @@ namespace UnityEngine
 		public Collider2D collider;
 		public Collider2D otherCollider;
 		public ContactPoint2D[] contacts;
-		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 	}
 
 	public abstract class Collider2D : Behaviour

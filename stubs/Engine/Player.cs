@@ -27,8 +27,6 @@ namespace UnityEngine
 		public static string dataPath = ".";
 		/// <summary>Set once Application.Quit has run its course.</summary>
 		public static bool hasQuit { get; private set; }
-		/// <summary>Exceptions thrown by script calls; the engine logs them and goes on.</summary>
-		public static readonly List<Exception> exceptions = new List<Exception>();
 		private static bool s_quitRequested;
 
 		public static void RegisterScene(string name, Action build) { s_scenes[name] = build; }
@@ -47,7 +45,6 @@ namespace UnityEngine
 			s_pendingLoads.Clear();
 			s_pendingKeys.Clear();
 			s_keysDown.Clear();
-			exceptions.Clear();
 			s_fixedTimer = 0;
 			hasQuit = false;
 			s_quitRequested = false;
@@ -371,7 +368,7 @@ namespace UnityEngine
 			try { m.Invoke(target, args); }
 			catch (TargetInvocationException e)
 			{
-				exceptions.Add(e.InnerException);
+				// The engine logs what a script throws and goes on.
 				Debug.LogError(e.InnerException.ToString());
 			}
 		}
