@@ -95,7 +95,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return m_transform; } }
-		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return m_activeSelf; } }
 
 		public bool activeInHierarchy
@@ -121,7 +120,6 @@ namespace UnityEngine
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.m_gameObject = this;
 			m_components.Add(c);
-			if (c is Behaviour b) b.OnAdded();
 			if (!m_asset && Player.loading == 0 && activeInHierarchy) Player.Activate(this, c);
 			return c;
 		}
@@ -168,10 +166,6 @@ namespace UnityEngine
 				if (c is MonoBehaviour mb && mb.alive) Player.Send(mb, methodName, value);
 			}
 		}
-
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-
-		public bool CompareTag(string t) { return tag == t; }
 	}
 
 	public class Component : Object
@@ -189,7 +183,6 @@ namespace UnityEngine
 		public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return m_gameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
-		public void SendMessage(string methodName, object value = null) { m_gameObject.SendMessage(methodName, value); }
 		public bool CompareTag(string t) { return m_gameObject.tag == t; }
 	}
 
@@ -207,8 +200,6 @@ namespace UnityEngine
 				if (this is MonoBehaviour mb) Player.EnabledChanged(mb);
 			}
 		}
-
-		internal virtual void OnAdded() { }
 	}
 
 	public class MonoBehaviour : Behaviour

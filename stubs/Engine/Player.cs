@@ -181,17 +181,11 @@ namespace UnityEngine
 				s_pendingOps.Clear();
 				for (int i = 0; i < loads.Length; i++)
 				{
-					LoadScene(loads[i], ops[i] != null);
-					if (ops[i] != null) ops[i].isDone = true;
+					LoadScene(loads[i], true);
+					ops[i].isDone = true;
 				}
 			}
 			if (s_quitRequested) Quit();
-		}
-
-		internal static void LoadLevelNextFrame(string name)
-		{
-			s_pendingLoads.Add(name);
-			s_pendingOps.Add(null);
 		}
 
 		private static bool Runs(MonoBehaviour mb)

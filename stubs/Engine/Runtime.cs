@@ -49,7 +49,6 @@ namespace UnityEngine
 	public class AsyncOperation
 	{
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
 	}
 
 	public static class Application
@@ -61,7 +60,6 @@ namespace UnityEngine
 		public static string persistentDataPath { get { return Player.dataPath; } }
 		public static string dataPath { get { return Path.GetDirectoryName(Resources.root); } }
 
-		public static void LoadLevel(string name) { Player.LoadLevelNextFrame(name); }
 		public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Player.LoadAsync(name); }
 		public static void Quit() { Player.RequestQuit(); }
 	}
