@@ -32,6 +32,7 @@ public class AnalyticsManager : ManagerBase
 				{ "operating-system", SystemInfo.operatingSystem },
 				{ "system-memory", SystemInfo.systemMemorySize }
 			});
+			Profile.Instance.meta.firstRun = false;
 		}
 
 		ReportEvent(EVENT_NAME_SESSION_START, new Dictionary<string, object>{

@@ -87,10 +87,10 @@ public class MeshAlphaAnimation : MonoBehaviour
 		}
 		// The offset is a fraction of the cycle; 0.25 on a 2 second cycle shifts the phase by 0.5
 		// seconds.
-		m_timer = (m_timer + m_offset * m_cycleDuration) % m_cycleDuration;	// Apply phase offset and wrap around the period.
+		float phase = (m_timer + m_offset * m_cycleDuration) % m_cycleDuration;	// Apply phase offset and wrap around the period.
 
 		// Calculate 'pulsing' oscillation. 
-		float percent = Mathf.Sin(2.0f * Mathf.PI * (m_timer / m_cycleDuration));	
+		float percent = Mathf.Sin(2.0f * Mathf.PI * (phase / m_cycleDuration));	
 		percent = percent / 2.0f + 0.5f; 	// Convert [-1, 1] to [0, 1] range.
 		
 		// Apply alpha.

@@ -80,10 +80,10 @@ public class MeshScaleAnimation : MonoBehaviour
 		}
 		// The offset is a fraction of the cycle; with cycle 1 and offset 0.5 the pulse starts half
 		// a period in.
-		m_timer = (m_timer + m_offset * m_cycleDuration) % m_cycleDuration;	// Apply phase offset and wrap around the period.
+		float phase = (m_timer + m_offset * m_cycleDuration) % m_cycleDuration;	// Apply phase offset and wrap around the period.
 	
 		// Calculate 'pulsing' oscillation. 
-		float percent = Mathf.Sin(2.0f * Mathf.PI * (m_timer / m_cycleDuration));	
+		float percent = Mathf.Sin(2.0f * Mathf.PI * (phase / m_cycleDuration));	
 		percent = percent / 2.0f + 0.5f; 	// Convert [-1, 1] to [0, 1] range.
 		
 		// Apply scale.

@@ -27,6 +27,7 @@ public class ProxyModel : MonoBehaviour
 		{
 			transform.rotation = Quaternion.Euler(0.0f, m_projection.ProjectionAngle(m_parent.position.x), 0.0f);
 			transform.position = m_projection.Projection(m_parent.position);
+			m_resetPosition = false;
 		}
 	}
 }

@@ -11,12 +11,13 @@ public class ComponentTests : WorldTest
 		MeshAlphaAnimation alpha = go.AddComponent<MeshAlphaAnimation>();
 		alpha.m_minAlpha = 0.2f;
 		alpha.m_maxAlpha = 0.8f;
+		alpha.m_offset = 0.25f;
 		go.SetActive(true);
 		Mesh mesh = go.GetComponent<MeshFilter>().mesh;
-		Frames(0.25f);
-		Assert.Equal(204, mesh.colors32[0].a);
 		Frames(0.5f);
-		Assert.Equal(51, mesh.colors32[3].a);
+		Assert.Equal(51, mesh.colors32[0].a);
+		Frames(0.5f);
+		Assert.Equal(204, mesh.colors32[3].a);
 		alpha.m_manual = true;
 		alpha.SetAlpha(0.5f);
 		Frames(0.3f);
@@ -31,11 +32,12 @@ public class ComponentTests : WorldTest
 		MeshScaleAnimation scale = go.AddComponent<MeshScaleAnimation>();
 		scale.m_minScale = 0.5f;
 		scale.m_maxScale = 1.5f;
+		scale.m_offset = 0.25f;
 		go.SetActive(true);
-		Frames(0.25f);
-		Near(new Vector3(1.5f, 1.5f, 0), go.GetComponent<MeshFilter>().mesh.vertices[3]);
 		Frames(0.5f);
-		Near(new Vector3(-0.5f, -0.5f, 0), go.GetComponent<MeshFilter>().mesh.vertices[0]);
+		Near(new Vector3(0.5f, 0.5f, 0), go.GetComponent<MeshFilter>().mesh.vertices[3]);
+		Frames(0.5f);
+		Near(new Vector3(-1.5f, -1.5f, 0), go.GetComponent<MeshFilter>().mesh.vertices[0]);
 	}
 
 	[Fact]
@@ -82,6 +84,9 @@ public class ComponentTests : WorldTest
 		Player.Step();
 		Near(new Vector3(-10, 2, 0), model.transform.position);
 		Assert.Equal(270f, model.transform.eulerAngles.y, 2);
+		parent.transform.position = new Vector3(20, 2, 0);
+		Player.Step();
+		Near(new Vector3(0, 2, 0), model.transform.position);
 		Assert.Equal(10f, bend.InverseProjection(-90f), 3);
 	}
 
@@ -91,7 +96,6 @@ public class ComponentTests : WorldTest
 		GameObject go = new GameObject("Particles");
 		go.SetActive(false);
 		ParticleSystem particles = go.AddComponent<ParticleSystem>();
-		go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Particles"));
 		go.AddComponent<MenuParticles>().m_renderQueue = 3100;
 		go.SetActive(true);
 		Assert.Equal(3100, go.GetComponent<Renderer>().sharedMaterial.renderQueue);

@@ -166,5 +166,9 @@ public class MenuTests : HostTest
 		Assert.Contains("analytics: level-start level-id=1-1 world-id=crystal", log);
 		Assert.Contains("analytics: level-end level-id=1-1 world-id=crystal result=ABORTED duration=10-20", log);
 		Assert.Contains("analytics: session-end session-count=1 session-time=", log);
+		m_output.GetStringBuilder().Clear();
+		Start();
+		Assert.DoesNotContain("first-session", m_output.ToString());
+		Assert.Contains("analytics: session-start session-count=2", m_output.ToString());
 	}
 }

@@ -120,6 +120,8 @@ namespace UnityEngine
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.m_gameObject = this;
 			m_components.Add(c);
+			// As in the engine, a particle system always comes with its own renderer.
+			if (c is ParticleSystem) AddComponent(typeof(ParticleSystemRenderer));
 			if (!m_asset && Player.loading == 0 && activeInHierarchy) Player.Activate(this, c);
 			return c;
 		}

@@ -248,6 +248,12 @@ namespace UnityEngine
 
 	public class MeshRenderer : Renderer { }
 
+	/// <summary>Comes with every particle system, with the engine's default particle material.</summary>
+	public class ParticleSystemRenderer : Renderer
+	{
+		public ParticleSystemRenderer() { sharedMaterial = new Material(Shader.Find("Particles")); }
+	}
+
 	public class Light : Behaviour
 	{
 		public float intensity = 1f;
