@@ -102,9 +102,9 @@ public class Board : MonoBehaviour
     }
 
     /// <summary>
-    /// A block moves only into an EMPTY or PLAYER_START cell, or into a moving block's cell after
-    /// that block is stepped first; otherwise it stays put but its waypoint index has still
-    /// advanced.
+    /// A block moves only into an EMPTY or PLAYER_START cell, or into a moving block's cell once
+    /// that block, stepped first, has left; otherwise it stays put, and its waypoint index has
+    /// still advanced unless a pushable or moving block was in the way.
     /// </summary>
     private void MoveBlock(int x, int y)
     {
@@ -158,14 +158,21 @@ public class Board : MonoBehaviour
                     // changes this rule.
                     if (tiles[nexty, nextx].ToString().ToLower().Contains("moving"))
                     {
-                        // Recursively steps the occupying block first; the current block then
-                        // overwrites the target cell even if that block did not leave.
+                        // Recursively steps the occupying block first; the current block only
+                        // follows if that block left, else it retries the same waypoint later.
                         MoveBlock(nextx, nexty);
-                        (m_blocks[y, x] as MovingBlock).Move(m_movingProperties[y, x].duration, GetTilePosition(nextx, nexty));
-                        UpdateTile(nextx, nexty, tiles[y, x], m_blocks[y, x]);
-                        UpdateTile(x, y, TileType.EMPTY, null);
-                        m_movingProperties[nexty, nextx] = m_movingProperties[y, x];
-                        m_movingProperties[y, x] = null;
+                        if (m_movingProperties[nexty, nextx] == null)
+                        {
+                            (m_blocks[y, x] as MovingBlock).Move(m_movingProperties[y, x].duration, GetTilePosition(nextx, nexty));
+                            UpdateTile(nextx, nexty, tiles[y, x], m_blocks[y, x]);
+                            UpdateTile(x, y, TileType.EMPTY, null);
+                            m_movingProperties[nexty, nextx] = m_movingProperties[y, x];
+                            m_movingProperties[y, x] = null;
+                        }
+                        else
+                        {
+                            m_movingProperties[y, x].currentIndex = old;
+                        }
                     }
                     else if (tiles[nexty, nextx] == TileType.PUSHABLE)
                     {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -149,11 +150,9 @@ public class BoardParser
                             retVal[i, j] = new Board.MoveProperties();
                             retVal[i, j].currentIndex = 0;
                             retVal[i, j].timer = 0.0f;
-                            // float.Parse follows the current culture, so a decimal comma locale
-                            // would misread "0.5".
-                            retVal[i, j].delay = float.Parse(kvp.Key.Split(new char[] { ',' })[2]);
-                            retVal[i, j].duration = float.Parse(kvp.Key.Split(new char[] { ',' })[3]);
-                            retVal[i, j].initialDelay = float.Parse(kvp.Key.Split(new char[] { ',' })[4]);
+                            retVal[i, j].delay = float.Parse(kvp.Key.Split(new char[] { ',' })[2], CultureInfo.InvariantCulture);
+                            retVal[i, j].duration = float.Parse(kvp.Key.Split(new char[] { ',' })[3], CultureInfo.InvariantCulture);
+                            retVal[i, j].initialDelay = float.Parse(kvp.Key.Split(new char[] { ',' })[4], CultureInfo.InvariantCulture);
                             retVal[i, j].initialWait = true;
                             retVal[i, j].wayPoints = new List<UnityEngine.Vector2>();
                             string[] directions = kvp.Value.Split(new char[] { ',' });

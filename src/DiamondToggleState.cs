@@ -11,13 +11,17 @@ public class DiamondToggleState : BlockEffectListener
 	private Renderer m_renderer;
 
 	/// <summary>
-	/// The handler is added in Awake and this component never removes it, so the static event keeps
-	/// a reference to it.
+	/// The handler is added in Awake and removed in OnDestroy, so the static event lets go of it.
 	/// </summary>
 	void Awake()
 	{
 		Level.OnDiamondsExposed += OnDiamondsExposed;
 		Binding.BindComponent(this, ref m_renderer, "Diamond_Glass");
+	}
+
+	void OnDestroy()
+	{
+		Level.OnDiamondsExposed -= OnDiamondsExposed;
 	}
 
 	private void OnDiamondsExposed(Level level)

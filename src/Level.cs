@@ -401,7 +401,7 @@ public class Level : ManagerBase
 				m_board.Outro();
 				SoundEffectManager.Instance.Play("end-sequence");
 
-				var rotation = Quaternion.Euler( 0, Camera.main.transform.rotation.y + 90, 0);
+				var rotation = Quaternion.Euler( 0, Camera.main.transform.eulerAngles.y + 90, 0);
 				VisualEffectManager.Instance.Play( "end-sequence", Camera.main.transform.position, rotation, null, true);
 			}
 			break;

@@ -79,9 +79,9 @@ public class Mover
 			rigidbody.MovePosition(endPosition);
 		}
 
-		// The pierce cast uses the reflected direction but the distance actually travelled, so
-		// after a bounce it checks a short segment along the new heading.
-		numHits = Physics2D.CircleCastNonAlloc(startPosition, collider.radius, new Vector2(m_velocity.normalized.x, m_velocity.normalized.y), m_raycastHit, (endPosition - startPosition).magnitude, m_pierceLayerMask);
+		// The pierce cast follows the path actually travelled, up to the bounce point after a
+		// bounce.
+		numHits = Physics2D.CircleCastNonAlloc(startPosition, collider.radius, new Vector2((endPosition - startPosition).normalized.x, (endPosition - startPosition).normalized.y), m_raycastHit, (endPosition - startPosition).magnitude, m_pierceLayerMask);
 		if(numHits > 0)
 		{
 			for(int i = 0; i < numHits; ++i)

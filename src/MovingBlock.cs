@@ -8,8 +8,8 @@ public class MovingBlock : Block
 	private Vector3 m_endPosition;
 
 	/// <summary>
-	/// Once the timer reaches the duration the position is no longer written, so the block keeps
-	/// its last eased position, which may fall slightly short of the target.
+	/// Once the timer reaches the duration the target is written once, so the block ends exactly
+	/// on it.
 	/// </summary>
 	protected void Update()
 	{
@@ -17,6 +17,11 @@ public class MovingBlock : Block
 		if (m_timer < m_duration)
 		{
 			transform.localPosition = Easing.Apply(m_startPosition, m_endPosition, m_timer, m_duration, EasingType.IN_OUT_CUBIC);
+		}
+		else if (m_duration > 0.0f)
+		{
+			transform.localPosition = m_endPosition;
+			m_duration = 0.0f;
 		}
 	}
 

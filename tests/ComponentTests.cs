@@ -229,6 +229,12 @@ public class ComponentTests : WorldTest
 		Assert.Equal(new Vector3(10, 0, 0), before);
 		Assert.True(mover.velocity.x < 0);
 		Assert.True(body.transform.position.x < 1.5f);
+
+		pierced = null;
+		mover.rigidbody.position = Vector3.zero;
+		mover.velocity = new Vector3(120, 0, 0);
+		mover.Move();
+		Assert.Equal("Ghost", pierced);
 	}
 
 	[Fact]

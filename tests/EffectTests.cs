@@ -129,8 +129,12 @@ public class EffectTests : HostTest
 		Assert.Contains(Object.FindObjectsOfType<VisualEffect>(), e => e.name == "Prefabs/Effects/BlockBreak" && e.transform.position == new Vector3(3 * 2.85f, 5, 0));
 
 		Renderer glass = Object.FindObjectsOfType<DiamondToggleState>()[0].transform.Find("Diamond_Glass").GetComponent<Renderer>();
+		GameObject copy = (GameObject)Object.Instantiate(glass.transform.parent.gameObject);
+		Renderer copyGlass = copy.transform.Find("Diamond_Glass").GetComponent<Renderer>();
+		Object.DestroyImmediate(copy);
 		Run("hit 4 1");
 		Assert.Equal("DiamondActive", glass.sharedMaterial.name);
+		Assert.Equal("DiamondInactive", copyGlass.sharedMaterial.name);
 		Run("hit 4 5", "wait 2.6");
 		Assert.Equal("DiamondInactive", glass.sharedMaterial.name);
 

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -91,8 +93,10 @@ public class LevelTests : HostTest
 	[Fact]
 	public void MovingBlocksFollowTheirWaypoints()
 	{
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 		StartWith("crystal:1-2:1:0:0:999.99|");
 		PlayLevel("crystal", "1-2");
+		Board board = GameObject.FindObjectOfType<Board>();
 		string path = "";
 		for (int frame = 0; frame < 300; frame++)
 		{
@@ -101,6 +105,19 @@ public class LevelTests : HostTest
 			Player.Step();
 		}
 		Assert.Contains("78767", path);
+		int last = BoardRows()[1].IndexOf('b');
+		while (BoardRows()[1].IndexOf('b') == last) Player.Step();
+		Run("wait 0.6");
+		Assert.Equal(board.GetTilePosition(BoardRows()[1].IndexOf('b'), 1), GameObject.FindObjectOfType<MovingBlock>().transform.localPosition);
+
+		// A block whose next cell holds a moving block that stays put waits behind it.
+		Board row = new GameObject("Row").AddComponent<Board>();
+		Board.MoveProperties[,] moves = new Board.MoveProperties[1, 3];
+		moves[0, 0] = new Board.MoveProperties { delay = 1, duration = 0.5f, initialWait = true, wayPoints = new List<Vector2> { new Vector2(1, 0) } };
+		moves[0, 1] = new Board.MoveProperties { delay = 1, duration = 0.5f, initialWait = true, wayPoints = new List<Vector2> { new Vector2(2, 0) } };
+		row.Create(new[,] { { Board.TileType.MOVING_COLOR_RED, Board.TileType.MOVING_COLOR_BLUE, Board.TileType.WALL } }, moves);
+		row.UpdateMoving();
+		Assert.Equal(new[] { Board.TileType.MOVING_COLOR_RED, Board.TileType.MOVING_COLOR_BLUE, Board.TileType.WALL }, row.tiles.Cast<Board.TileType>());
 	}
 
 	[Fact]
@@ -127,9 +144,10 @@ public class LevelTests : HostTest
 		Run("hit 4 1");
 		Assert.Contains("audio Gem", Show());
 		Assert.Equal("DiamondActive", glass.sharedMaterial.name);
-		Run("hit 7 1", "wait 1.5");
+		Run("look 60", "hit 7 1", "wait 1.5");
 		Assert.Contains("audio End", Show());
 		Assert.Contains("effect Prefabs/Effects/EndSequence", Show());
+		Assert.Equal(150f, GameObject.FindObjectsOfType<VisualEffect>().Single(e => e.name == "Prefabs/Effects/EndSequence").transform.eulerAngles.y, 2);
 		Transform wall = GameObject.FindObjectsOfType<BlockExitEffect>()[0].transform;
 		Assert.NotEqual(Vector3.one, wall.localScale);
 		Run("wait 4");

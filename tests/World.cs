@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -10,6 +11,7 @@ public abstract class WorldTest : IDisposable
 {
 	protected readonly string m_dataDir;
 	private readonly string m_resources = Resources.root;
+	private readonly CultureInfo m_culture = CultureInfo.CurrentCulture;
 
 	protected WorldTest()
 	{
@@ -22,6 +24,7 @@ public abstract class WorldTest : IDisposable
 	{
 		Player.Reset();
 		Resources.root = m_resources;
+		CultureInfo.CurrentCulture = m_culture;
 		Directory.Delete(m_dataDir, true);
 	}
 
