@@ -34,6 +34,10 @@ public class BrushLightEffect : BlockEffectListener
 
 	public override void OnHit()
 	{
+		if (m_state == State.Idle)
+		{
+			m_lastIdleTime = m_timer;
+		}
 		SetState(State.Hit);
 	}
 
@@ -49,8 +53,7 @@ public class BrushLightEffect : BlockEffectListener
 	public override void OnReset()
 	{
 		m_light = GetComponentInChildren<Light>();
-		// Idle always restarts its pulse from time zero, because m_lastIdleTime is only ever set
-		// to zero.
+		// A reset restarts the idle pulse from time zero; a hit resumes it where it left off.
 		m_lastIdleTime = 0.0f;
 		SetState(State.Idle);
 	}

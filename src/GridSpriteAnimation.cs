@@ -100,7 +100,7 @@ public class GridSpriteAnimation : SpriteAnimation
       XmlReaderSettings settings = new XmlReaderSettings();
       settings.IgnoreComments = true;
       settings.IgnoreWhitespace = true;
-      XmlReader reader = XmlReader.Create(path, settings);
+      using XmlReader reader = XmlReader.Create(path, settings);
       doc.Load(reader);
 
       // Expects the root element first, with Sequences as its first child; other layouts read the

@@ -132,6 +132,7 @@ public class MusicManager : ManagerBase {
 		m_currentTrack = newTrack;
 
 		if (m_currentTrack != null) {
+			m_currentTrack.volume = Profile.Instance.settings.musicVolume;
 			m_currentTrack.Play();
 		}
 	}
@@ -181,6 +182,12 @@ public class MusicManager : ManagerBase {
 
 		// Rewinding the previous track is left to Update, which stops it once the fade completes.
 		if (m_currentTrack == newTrack) return;
+
+		// A track still fading out from an earlier cross-fade is stopped before its reference is
+		// replaced.
+		if (m_previousTrack != null && m_previousTrack != newTrack) {
+			m_previousTrack.Stop();
+		}
 
 		m_previousTrack = m_currentTrack;
 		m_currentTrack = newTrack;

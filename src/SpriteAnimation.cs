@@ -168,6 +168,7 @@ public abstract class SpriteAnimation : MonoBehaviour
                      }
                      else
                      {
+                        m_reversed = false;
                         m_frameIndex = m_sequenceQueue.Peek().start;
                         ShowFrame(m_frameIndex);
                      }
@@ -246,11 +247,11 @@ public abstract class SpriteAnimation : MonoBehaviour
          return;
       }
 
-      m_reversed = false;
       // With an empty queue it starts right away; otherwise it waits until the sequences ahead of
-      // it finish.
+      // it finish, which keep their direction.
       if (m_sequenceQueue.Count == 0)
       {
+         m_reversed = false;
          m_sequenceQueue.Enqueue(m_sequenceByID[id]);
          m_frameIndex = m_sequenceByID[id].start;
          ShowFrame(m_frameIndex);

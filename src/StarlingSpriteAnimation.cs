@@ -96,7 +96,7 @@ public class StarlingSpriteAnimation : SpriteAnimation
       XmlReaderSettings settings = new XmlReaderSettings();
       settings.IgnoreComments = true;
       settings.IgnoreWhitespace = true;
-      XmlReader reader = XmlReader.Create(path, settings);
+      using XmlReader reader = XmlReader.Create(path, settings);
       doc.Load(reader);
 
       List<StarlingSequence> seqList = new List<StarlingSequence>();
@@ -120,8 +120,6 @@ public class StarlingSpriteAnimation : SpriteAnimation
          {
             x = XMLHelper.GetAttributeFloat(node, "pivotX", 0.0f);
             y = XMLHelper.GetAttributeFloat(node, "pivotY", 0.0f);
-            x /= m_textureSize;
-            y /= m_textureSize;
          }
 
          // Consecutive SubTextures sharing an id form one sequence; a change of id closes the
@@ -142,14 +140,15 @@ public class StarlingSpriteAnimation : SpriteAnimation
             currSeq.start = rectList.Count;
          }
 
-         // The last pivot given in a sequence overrides earlier ones.
-         if (currSeq != null && usesPivot)
-         {
-            currSeq.pivotPoint = new Vector2(x, y);
-         }
-
          rectList.Add(ParseFrame(node));
          paddingList.Add(ParseFramePadding(node));
+
+         // The last pivot given in a sequence overrides earlier ones; it is scaled after
+         // ParseFrame has settled the texture size.
+         if (currSeq != null && usesPivot)
+         {
+            currSeq.pivotPoint = new Vector2(x, y) / m_textureSize;
+         }
       }
       if (currSeq != null)
       {
@@ -234,7 +233,7 @@ public class StarlingSpriteAnimation : SpriteAnimation
       XmlReaderSettings settings = new XmlReaderSettings();
       settings.IgnoreComments = true;
       settings.IgnoreWhitespace = true;
-      XmlReader reader = XmlReader.Create(path, settings);
+      using XmlReader reader = XmlReader.Create(path, settings);
       doc.Load(reader);
 
       List<Rect> rectList = new List<Rect>();

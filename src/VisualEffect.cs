@@ -156,9 +156,9 @@ public class VisualEffect : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The default Quaternion is all zeros, not identity.
+	/// Without a rotation the effect plays unrotated.
 	/// </summary>
-	public void Play(Vector3 pos, Quaternion rotation = new Quaternion(), Transform attach = null)
+	public void Play(Vector3 pos, Quaternion? rotation = null, Transform attach = null)
 	{
 		// Calls during playback or before Init are ignored rather than restarting.
 		if(m_state != State.READY)
@@ -167,7 +167,7 @@ public class VisualEffect : MonoBehaviour
 		}
 
 		gameObject.transform.position = pos;
-		gameObject.transform.rotation = rotation;
+		gameObject.transform.rotation = rotation ?? Quaternion.identity;
 
 		if(attach == null)
 		{

@@ -59,6 +59,10 @@ public sealed class VisualEffectManager : ManagerBase {
 			Debug.LogWarning(string.Format("Failed to load visual effects definitions from '{0}' ({1})", PATH, e.Message));
 			return;
 		}
+		if(xml == null) {
+			Debug.LogWarning(string.Format("Failed to load visual effects definitions from '{0}'", PATH));
+			return;
+		}
 
 		m_properties = new Dictionary<string, VisualEffectProperties>();
 		foreach(XmlNode node in xml.SelectSingleNode("VisualEffects").ChildNodes) {
@@ -113,7 +117,7 @@ public sealed class VisualEffectManager : ManagerBase {
 	}
 
 	// Play visual effect at the given position and rotation, optionally attached to a transform.
-	public VisualEffect Play(string id, Vector3 pos, Quaternion rotation = new Quaternion(), Transform attach = null, bool create = true) {
+	public VisualEffect Play(string id, Vector3 pos, Quaternion? rotation = null, Transform attach = null, bool create = true) {
 		// Check current state
 		if(!m_initialized || m_effects == null) return null;
 

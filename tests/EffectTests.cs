@@ -66,6 +66,11 @@ public class EffectTests : HostTest
 		effects.Stop();
 		Assert.True(burst.ready);
 		Assert.Null(effects.Play("no-such-effect", Vector3.zero));
+
+		WriteResource("XML/Other.xml", "<Other/>");
+		VisualEffectManager missing = new GameObject("Effects").AddComponent<VisualEffectManager>();
+		missing.Init();
+		Assert.Null(missing.Play("block-break", Vector3.zero));
 	}
 
 	[Fact]

@@ -139,6 +139,13 @@ public class MenuTests : HostTest
 		Assert.DoesNotContain("audio Menu", Show());
 		music.Stop();
 		Assert.DoesNotContain("audio Level", Show());
+		music.Play("menu");
+		Assert.Contains("audio Menu volume 0.60", Show());
+		music.CrossFade("level");
+		Run("wait 0.5");
+		music.CrossFade(null);
+		Run("wait 2");
+		Assert.DoesNotContain("audio", Show());
 	}
 
 	[Fact]

@@ -69,6 +69,9 @@ public class SpriteAnimationTests : WorldTest
 		Assert.Equal("0121012", Frames(mesh, 7));
 		grid.PlayReversed("once");
 		Assert.Equal("3210", Frames(mesh, 4));
+		grid.PlayReversed("once");
+		grid.PlayQueued("loop");
+		Assert.Equal("3210010", Frames(mesh, 7));
 
 		grid.Play("once");
 		grid.PlayQueued("loop");
