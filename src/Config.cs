@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 
 using UnityEngine;
@@ -181,8 +182,8 @@ public class Config : MonoBehaviour
                 switch (node.Attributes["type"].Value)
                 {
                     case "int":
-                        // int.Parse and float.Parse follow the current culture, so on some locales
-                        // "0.5" fails or reads differently.
+                        // int.Parse follows the current culture; floats are read with the invariant
+                        // culture, so "0.5" reads the same on every locale.
                         m_typedValues[typeof(int)].Add(node.Attributes["name"].Value,
                             int.Parse(node.Attributes["value"].Value));
                         break;
@@ -194,7 +195,7 @@ public class Config : MonoBehaviour
 
                     case "float":
                         m_typedValues[typeof(float)].Add(node.Attributes["name"].Value,
-                            float.Parse(node.Attributes["value"].Value));
+                            float.Parse(node.Attributes["value"].Value, CultureInfo.InvariantCulture));
                         break;
 
                     case "bool":
@@ -342,7 +343,7 @@ public class Config : MonoBehaviour
 
             foreach (XmlNode node in listNode.ChildNodes)
             {
-                floatList.Add(float.Parse(node.Attributes["value"].Value));
+                floatList.Add(float.Parse(node.Attributes["value"].Value, CultureInfo.InvariantCulture));
             }
 
             return floatList;
@@ -407,7 +408,7 @@ public class Config : MonoBehaviour
 
             foreach (XmlNode node in dictNode.ChildNodes)
             {
-                floatDict.Add(node.Attributes["key"].Value, float.Parse(node.Attributes["value"].Value));
+                floatDict.Add(node.Attributes["key"].Value, float.Parse(node.Attributes["value"].Value, CultureInfo.InvariantCulture));
             }
 
             return floatDict;

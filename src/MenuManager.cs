@@ -17,9 +17,12 @@ public class MenuManager : ManagerBase {
     }
 
     public void Awake() {
-        // Only the first instance becomes the singleton, yet every instance survives scene loads.
+        // Only the first instance becomes the singleton; a later copy destroys its GameObject.
         if (m_instance == null) {
             m_instance = this;
+        } else {
+            Destroy(gameObject);
+            return;
         }
 
         DontDestroyOnLoad(gameObject);

@@ -109,9 +109,8 @@ public sealed class Profile
 			m_data.Add(entry.key, entry.Save());
 		}
 
-		// A write failure is swallowed here, so Save reports true even when nothing reached disk.
-		WriteLocalFile();
-		return true;
+		// A write failure is reported as false.
+		return WriteLocalFile();
 	}
 
 	// Check that the profile is in the ready state
@@ -158,7 +157,7 @@ public sealed class Profile
 	{
 		try
 		{
-			TextReader tr = File.OpenText(Application.persistentDataPath + LOCAL_FILE_NAME);
+			using TextReader tr = File.OpenText(Application.persistentDataPath + LOCAL_FILE_NAME);
 
 			m_data.Clear();
 
@@ -173,7 +172,8 @@ public sealed class Profile
 					if(line[0] == '[')
 					{
 						// A line missing ']' makes IndexOf return -1 and Substring throw, and a
-						// repeated key makes Add throw; both end up as a failed read.
+						// repeated key makes Add throw; both end up as a failed read, and the file is
+						// closed all the same.
 						string key = line.Substring(1, line.IndexOf("]") - 1);
 						string entry = line.Substring(line.IndexOf("]") + 1);
 						m_data.Add(key, entry);
@@ -198,7 +198,7 @@ public sealed class Profile
 	{
 		try
 		{
-			TextWriter tw = File.CreateText(Application.persistentDataPath + LOCAL_FILE_NAME);
+			using TextWriter tw = File.CreateText(Application.persistentDataPath + LOCAL_FILE_NAME);
 
 			foreach(KeyValuePair<string, string> pair in m_data)
 			{

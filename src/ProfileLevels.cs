@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text;
 using System.Collections.Generic;
 using UnityEngine;
@@ -50,9 +51,9 @@ public class ProfileLevels : ProfileEntryBase
 				stats.complete = sub[3] == "1"? true : false;
 				// A malformed number throws here and aborts the rest of the load.
 				stats.stars = int.Parse (sub[4]);
-				// Parsing and the writing in Save both use the current culture, so a file written
-				// under a comma-decimal culture may not parse under another.
-				stats.score = float.Parse (sub[5]);
+				// Parsing and the writing in Save both use the invariant culture, so a file reads
+				// the same whatever the device's locale.
+				stats.score = float.Parse (sub[5], CultureInfo.InvariantCulture);
 				SetStats(stats.worldID, stats.levelID, stats);
 			}
 		}
@@ -83,7 +84,7 @@ public class ProfileLevels : ProfileEntryBase
 				builder.Append(':');
 				builder.Append(stats.stars);
 				builder.Append(':');
-				builder.Append(stats.score);
+				builder.Append(stats.score.ToString(CultureInfo.InvariantCulture));
 				builder.Append('|');
 			}
 		}

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -58,11 +59,11 @@ public class ProfileMeta : ProfileEntryBase
 				case "created":
 					// Timestamps are stored to the second without a time zone, so they read back
 					// with unspecified kind.
-					m_createdTimestamp = DateTime.ParseExact(val, "yyyyMMddHHmmss", null);
+					m_createdTimestamp = DateTime.ParseExact(val, "yyyyMMddHHmmss", CultureInfo.InvariantCulture);
 					break;
 
 				case "modified":
-					m_modifiedTimestamp = DateTime.ParseExact(val, "yyyyMMddHHmmss", null);
+					m_modifiedTimestamp = DateTime.ParseExact(val, "yyyyMMddHHmmss", CultureInfo.InvariantCulture);
 					break;
 
 				case "guid":
@@ -89,8 +90,8 @@ public class ProfileMeta : ProfileEntryBase
 				m_firstRun ? 1 : 0,
 				m_sessions,
                 m_language,
-				m_createdTimestamp.ToString("yyyyMMddHHmmss"),
-				m_modifiedTimestamp.ToString("yyyyMMddHHmmss"),
+				m_createdTimestamp.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture),
+				m_modifiedTimestamp.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture),
 				m_guid,
 				m_menuTutorial ? 1 : 0);
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -35,11 +36,11 @@ public class ProfileSettings : ProfileEntryBase
 				case "music":
 					// Loading writes the field directly, so stored values outside 0 to 1 are not
 					// clamped.
-					m_musicVolume = float.Parse(val);
+					m_musicVolume = float.Parse(val, CultureInfo.InvariantCulture);
 					break;
 
 				case "effects":
-					m_effectsVolume = float.Parse(val);
+					m_effectsVolume = float.Parse(val, CultureInfo.InvariantCulture);
 					break;
 			}
 		}
@@ -50,7 +51,7 @@ public class ProfileSettings : ProfileEntryBase
 	public override string Save()
 	{
 		// Saved with one decimal place, so 0.75 comes back as 0.8 (or 0.7 by rounding mode).
-		return string.Format("music:{0:0.0}|effects:{1:0.0}", m_musicVolume, m_effectsVolume);
+		return string.Format(CultureInfo.InvariantCulture, "music:{0:0.0}|effects:{1:0.0}", m_musicVolume, m_effectsVolume);
 	}
 
 	// These properties control the values saved to the profile

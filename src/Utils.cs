@@ -70,16 +70,15 @@ public class Utils
         // Check base
         if ((ignoreCase && root.name.ToLower() == name.ToLower()) || root.name == name)
         {
-            // The root is also returned by GetComponentsInChildren, so a matching root appears
-            // twice in the results.
             results.Add(root.gameObject);
         }
 
-        // Search through all 'Transforms' in the hierarchy
+        // Search through all 'Transforms' in the hierarchy; the root, which GetComponentsInChildren
+        // also returns, was checked above
         foreach (Transform child in root.GetComponentsInChildren<Transform>(true))
         {
             // Check name...
-            if ((ignoreCase && child.name.ToLower() == name.ToLower()) || child.name == name)
+            if (child != root && ((ignoreCase && child.name.ToLower() == name.ToLower()) || child.name == name))
             {
                 results.Add(child.gameObject);
             }
@@ -221,6 +220,7 @@ public class Utils
         foreach (Camera tempCamera in allCameras)
         {
             // Render this camera into the texture
+            RenderTexture targetTexture = tempCamera.targetTexture;
             tempCamera.targetTexture = tempTexture;
             // Cameras are rendered from lowest depth to highest, so later ones draw over earlier
             // ones in the shared texture.
@@ -233,24 +233,29 @@ public class Utils
             tempPicture.ReadPixels(new Rect(0.0f, 0.0f, width, height), 0, 0);
 
             // Restore renderer
-            tempCamera.targetTexture = null;
+            tempCamera.targetTexture = targetTexture;
             RenderTexture.active = null;
         }
 
-        // Write to PNG
-        File.WriteAllBytes(filename, tempPicture.EncodeToPNG());
-
-        // All done!
-        if (Application.isPlaying)
+        // Write to PNG; the textures are destroyed even when the write fails
+        try
         {
-            // Destroy is not allowed outside play mode, so DestroyImmediate is used there.
-            UnityEngine.Object.Destroy(tempTexture);
-            UnityEngine.Object.Destroy(tempPicture);
+            File.WriteAllBytes(filename, tempPicture.EncodeToPNG());
         }
-        else
+        finally
         {
-            UnityEngine.Object.DestroyImmediate(tempTexture);
-            UnityEngine.Object.DestroyImmediate(tempPicture);
+            // All done!
+            if (Application.isPlaying)
+            {
+                // Destroy is not allowed outside play mode, so DestroyImmediate is used there.
+                UnityEngine.Object.Destroy(tempTexture);
+                UnityEngine.Object.Destroy(tempPicture);
+            }
+            else
+            {
+                UnityEngine.Object.DestroyImmediate(tempTexture);
+                UnityEngine.Object.DestroyImmediate(tempPicture);
+            }
         }
 
         // Free

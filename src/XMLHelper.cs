@@ -20,8 +20,7 @@ public class XMLHelper
         settings.IgnoreWhitespace = true;
 
         // Load the file
-        XmlReader rdr = XmlReader.Create(filename, settings);
-        // The reader is not disposed, so the file stays open until it is collected.
+        using XmlReader rdr = XmlReader.Create(filename, settings);
         xmlDoc.Load(rdr);
 
         // Send back
@@ -411,13 +410,12 @@ public class XMLHelper
 
                 if (rgb.Length == 3)
                 {
-                    // Unlike GetAttributeColor, the values are not divided by 255, so "255,0,0"
-                    // gives a component of 255 rather than 1.
-                    return new Color(int.Parse(rgb[0]), int.Parse(rgb[1]), int.Parse(rgb[2]));
+                    // As in GetAttributeColor, the 0-255 values are scaled to 0-1.
+                    return new Color((int.Parse(rgb[0]) / 255f), (int.Parse(rgb[1]) / 255f), (int.Parse(rgb[2]) / 255f));
                 }
                 else if (rgb.Length == 4)
                 {
-                    return new Color(int.Parse(rgb[0]), int.Parse(rgb[1]), int.Parse(rgb[2]), int.Parse(rgb[3]));
+                    return new Color((int.Parse(rgb[0]) / 255f), (int.Parse(rgb[1]) / 255f), (int.Parse(rgb[2]) / 255f), (int.Parse(rgb[3]) / 255f));
                 }
 
                 return defaultValue;

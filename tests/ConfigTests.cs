@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -15,14 +16,17 @@ public class ConfigTests : WorldTest
 	[Fact]
 	public void ReadsTypedValuesListsAndDictionaries()
 	{
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 		Config config = LoadConfig(
 			"<Entry type='int' name='lives' value='3'/><Entry type='float' name='speed' value='2.5'/>" +
+			"<List type='float' name='rates'><item value='0.5'/></List>" +
 			"<Entry type='bool' name='fast' value='True'/><Entry type='string' name='title' value='go'/>" +
 			"<List type='int' name='steps'><item value='1'/><item value='2'/></List>" +
 			"<Dict type='string' name='names'><entry key='a' value='x'/></Dict>");
 		Assert.Same(config, Config.Instance);
 		Assert.Equal(3, config.GetValue<int>("lives"));
 		Assert.Equal(2.5f, config.GetValue<float>("speed"));
+		Assert.Equal(new List<float> { 0.5f }, config.GetList<float>("rates"));
 		Assert.True(config.GetValue<bool>("fast"));
 		Assert.Equal("go", config.GetValue<string>("title"));
 		Assert.Equal(new List<int> { 1, 2 }, config.GetList<int>("steps"));

@@ -196,10 +196,14 @@ public class LevelTests : HostTest
 		StartWith("");
 		PlayLevel("crystal", "1-1");
 		Run("hit 2 3", "hit 3 1", "hit 4 1", "hit 7 1", "wait 6", "quit");
+		float best = Profile.Instance.levels.GetStats("crystal", "1-1").score;
 		Profile.Instance.settings.musicVolume = 0.4f;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 		Profile.Instance.Save();
 
+		CultureInfo.CurrentCulture = new CultureInfo("ar-SA");
 		Start();
+		Assert.Equal(best, Profile.Instance.levels.GetStats("crystal", "1-1").score);
 		Assert.True(LevelManager.instance.GetLevelById("1-2").unlocked);
 		Assert.True(LevelManager.instance.GetLevelById("1-1").complete);
 		Assert.Equal(0.4f, Profile.Instance.settings.musicVolume);

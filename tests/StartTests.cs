@@ -51,8 +51,10 @@ public class StartTests : HostTest
 		Assert.Equal("MainScreen", currentScreen);
 		Assert.NotNull(Camera.main);
 		Assert.Equal(0.3f, NGUITools.soundVolume, 3);
+		MenuManager second = new GameObject("MenuManager").AddComponent<MenuManager>();
 		Run("wait 2");
 		Assert.Contains("audio Menu volume 0.50", Show());
+		Assert.True(second == null);
 	}
 
 	[Fact]

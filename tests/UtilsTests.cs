@@ -20,7 +20,7 @@ public class UtilsTests : WorldTest
 		Assert.Same(root.transform, Utils.FindTransform(root.transform, "Root"));
 		Assert.Same(deep.transform, Utils.FindTransform(root.transform, "deep", true));
 		Assert.Null(Utils.FindGameObject(root.transform, "deep"));
-		Assert.Equal(2, Utils.FindGameObjects(root.transform, "Root").Length);
+		Assert.Single(Utils.FindGameObjects(root.transform, "Root"));
 		Assert.Null(Utils.FindGameObjects(null, "Root"));
 		Spinner spinner = null;
 		Utils.BindComponent(ref spinner, "Deep", root.transform);
@@ -76,8 +76,11 @@ public class UtilsTests : WorldTest
 	public void TakesAScreenshotToAPngFile()
 	{
 		new GameObject("Camera").AddComponent<Camera>();
+		Camera mirror = new GameObject("Mirror").AddComponent<Camera>();
+		RenderTexture target = mirror.targetTexture = new RenderTexture(8, 8, 24);
 		string file = Path.Combine(m_dataDir, "shot.png");
 		Utils.TakeScreenshot(64, 32, file);
+		Assert.Same(target, mirror.targetTexture);
 		byte[] png = File.ReadAllBytes(file);
 		Assert.Equal(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, png.Take(8));
 		Assert.Equal(64, png[19]);

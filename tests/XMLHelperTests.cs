@@ -44,7 +44,7 @@ public class XMLHelperTests : WorldTest
 	[Fact]
 	public void ReadsTypedChildrenWithTheirDefaults()
 	{
-		XmlNode n = Node("<N><I>4</I><F>0.25</F><B>false</B><S>hi</S><V2>1,2</V2><V3>1,2,3</V3><R>0,0,2,2</R><C>1,0,0</C></N>");
+		XmlNode n = Node("<N><I>4</I><F>0.25</F><B>false</B><S>hi</S><V2>1,2</V2><V3>1,2,3</V3><R>0,0,2,2</R><C>255,0,0</C></N>");
 		Assert.Equal(4, XMLHelper.GetChildInt(n, "I"));
 		Assert.Equal(0.25f, XMLHelper.GetChildFloat(n, "F"));
 		Assert.False(XMLHelper.GetChildBool(n, "B", true));
