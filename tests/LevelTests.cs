@@ -106,7 +106,7 @@ public class LevelTests : HostTest
 		}
 		Assert.Contains("78767", path);
 		int last = BoardRows()[1].IndexOf('b');
-		while (BoardRows()[1].IndexOf('b') == last) Player.Step();
+		for (int frame = 0; frame < 120 && BoardRows()[1].IndexOf('b') == last; frame++) Player.Step();
 		Run("wait 0.6");
 		Assert.Equal(board.GetTilePosition(BoardRows()[1].IndexOf('b'), 1), GameObject.FindObjectOfType<MovingBlock>().transform.localPosition);
 
