@@ -56,7 +56,7 @@ public class Board : MonoBehaviour
         public int currentIndex;
         public float timer;
 
-        public List<UnityEngine.Vector2> wayPoints;
+        public List<Vector2> wayPoints;
 
         public float initialDelay;
         public bool initialWait;
@@ -263,8 +263,8 @@ public class Board : MonoBehaviour
     {
         // Tiles are 2.85 wide and 1 high; row 0 sits highest, e.g. row 2 of a 5-row board is at y
         // = 5 - 2 = 3.
-        float tileWidth = 2.85f;
-        float tileHeight = 1.0f;
+        float tileWidth = BlockManager.BLOCK_WIDTH;
+        float tileHeight = BlockManager.BLOCK_HEIGHT;
 
         m_blocks = new Block[m_boardHeight, m_boardWidth];
 
@@ -293,8 +293,8 @@ public class Board : MonoBehaviour
     /// </summary>
     public Vector3 FindBallPosition()
     {
-        float tileWidth = 2.85f;
-        float tileHeight = 1.0f;
+        float tileWidth = BlockManager.BLOCK_WIDTH;
+        float tileHeight = BlockManager.BLOCK_HEIGHT;
 
         for (int i = 0; i < tiles.GetLength(0); i++)
         {
@@ -307,7 +307,7 @@ public class Board : MonoBehaviour
             }
         }
 
-        return UnityEngine.Vector3.zero;
+        return Vector3.zero;
     }
 
     /// <summary>
@@ -316,12 +316,12 @@ public class Board : MonoBehaviour
     /// </summary>
     public Vector3 GetTilePosition(int x, int y)
     {
-        float tileWidth = 2.85f;
-        float tileHeight = 1.0f;
+        float tileWidth = BlockManager.BLOCK_WIDTH;
+        float tileHeight = BlockManager.BLOCK_HEIGHT;
 
         if (y < tiles.GetLength(0) && y >= 0 && x < tiles.GetLength(1) && x >= 0)
         {
-            return new UnityEngine.Vector3(x * tileWidth, m_boardHeight * tileHeight - y * tileHeight, 0.0f);
+            return new Vector3(x * tileWidth, m_boardHeight * tileHeight - y * tileHeight, 0.0f);
         }
         else
         {
@@ -335,16 +335,16 @@ public class Board : MonoBehaviour
     /// </summary>
     public Vector2 GetTileIndex(Vector3 searchPosition)
     {
-        float tileWidth = 2.85f;
-        float tileHeight = 1.0f;
+        float tileWidth = BlockManager.BLOCK_WIDTH;
+        float tileHeight = BlockManager.BLOCK_HEIGHT;
         for (int i = 0; i < tiles.GetLength(0); i++)
         {
             for (int j = 0; j < tiles.GetLength(1); j++)
             {
-                Vector3 v = new UnityEngine.Vector3(j * tileWidth, m_boardHeight * tileHeight - i * tileHeight, 0.0f);
+                Vector3 v = new Vector3(j * tileWidth, m_boardHeight * tileHeight - i * tileHeight, 0.0f);
                 if (v == searchPosition)
                 {
-                    return new UnityEngine.Vector2(j, i);
+                    return new Vector2(j, i);
                 }
             }
         }

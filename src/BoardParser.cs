@@ -154,7 +154,7 @@ public class BoardParser
                             retVal[i, j].duration = float.Parse(kvp.Key.Split(new char[] { ',' })[3], CultureInfo.InvariantCulture);
                             retVal[i, j].initialDelay = float.Parse(kvp.Key.Split(new char[] { ',' })[4], CultureInfo.InvariantCulture);
                             retVal[i, j].initialWait = true;
-                            retVal[i, j].wayPoints = new List<UnityEngine.Vector2>();
+                            retVal[i, j].wayPoints = new List<Vector2>();
                             string[] directions = kvp.Value.Split(new char[] { ',' });
                             int x = j;
                             int y = i;

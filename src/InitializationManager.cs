@@ -98,7 +98,7 @@ public class InitializationManager : MonoBehaviour
 
 			case State.INITIALIZING:
 				// Fraction of managers already initialised, e.g. 3 of 4 done gives 0.75.
-				return m_managers.Length == 0 ? 0 : (float)m_index / (float)m_managers.Length;
+				return m_managers.Length == 0 ? 0 : (float)m_index / m_managers.Length;
 
 			case State.DONE:
 				return 1;

@@ -47,8 +47,8 @@ public class ProfileLevels : ProfileEntryBase
 				Stats stats = new Stats();
 				stats.worldID = sub[0];
 				stats.levelID = sub[1];
-				stats.unlocked = sub[2] == "1"? true : false;
-				stats.complete = sub[3] == "1"? true : false;
+				stats.unlocked = sub[2] == "1";
+				stats.complete = sub[3] == "1";
 				// A malformed number throws here and aborts the rest of the load.
 				stats.stars = int.Parse (sub[4]);
 				// Parsing and the writing in Save both use the invariant culture, so a file reads

@@ -18,7 +18,7 @@ public class UIRootAdjustment : MonoBehaviour
         float designRatio = 1.77777778f; // 16:9
 
         // Current...
-        float currentRatio = ((float)Screen.width / (float)Screen.height);
+        float currentRatio = ((float)Screen.width / Screen.height);
 
         // Portrait
         if (Screen.width < Screen.height)

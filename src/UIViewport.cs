@@ -50,7 +50,7 @@ public class UIViewport : MonoBehaviour
 			// Normalized viewport rect: x from the top-left anchor, y from the bottom-right
 			// because screen y grows upward. On a 1000x500 screen, v0=(100,400) and v1=(600,100)
 			// give (0.1, 0.2, 0.5, 0.6).
-			Rect rect = new Rect(v0.x / (int)Screen.width, v1.y / (int)Screen.height, (v1.x - v0.x) / (int)Screen.width, (v0.y - v1.y) / (int)Screen.height);
+			Rect rect = new Rect(v0.x / Screen.width, v1.y / Screen.height, (v1.x - v0.x) / Screen.width, (v0.y - v1.y) / Screen.height);
 			// Orthographic size shrinks with the rect height so scale matches full screen:
 			// fullSize 1, height 0.6 gives 0.6.
 			float size = fullSize * rect.height;

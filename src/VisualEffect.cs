@@ -132,7 +132,7 @@ public class VisualEffect : MonoBehaviour
 					{
 						foreach(SpriteAnimation anim in m_spriteAnimations)
 						{
-							if(anim.playing == true)
+							if(anim.playing)
 							{
 								finished = false;
 								break;
