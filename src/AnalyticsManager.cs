@@ -101,8 +101,7 @@ public class AnalyticsManager : ManagerBase
 	{
 		// Ten-second buckets as text, for example 37.4 s gives "30-40" and 0 s gives "0-10".
 		int bucket = Mathf.FloorToInt(seconds / 10) * 10;
-		string result = string.Format("{0}-{1}", bucket, bucket + 10);
-		return result;
+		return string.Format("{0}-{1}", bucket, bucket + 10);
 	}
 
 	private void ReportEvent(string eventName, Dictionary<string, object> data)

@@ -383,8 +383,7 @@ public class MainScreen : MenuScreen {
   private float GetOffsetAngle(int index, int total, float arc, float radius) {
     // Returns the fraction index / total of the arc in degrees. The radius is not used.
     float p   = (float)index / total;
-    float ang = arc * p;
-    return ang;
+    return arc * p;
   }
 
   /// <summary>

@@ -190,8 +190,7 @@ public class Utils
     public static string ColorToHex (Color32 color)
     {
         // Alpha is dropped, so the result has six characters, e.g. (255,128,0) becomes "FF8000".
-        string hex = color.r.ToString("X2") + color.g.ToString("X2") + color.b.ToString("X2");
-        return hex;
+        return color.r.ToString("X2") + color.g.ToString("X2") + color.b.ToString("X2");
     }
 
     // Swaps byte order

@@ -35,8 +35,7 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
-			Object copy = Player.Clone(original, position, rotation);
-			return copy;
+			return Player.Clone(original, position, rotation);
 		}
 
 		public static void Destroy(Object obj) { Player.Destroy(obj, false); }
